@@ -9,7 +9,8 @@ namespace GlobalizedWizard.View
     public partial class WizardView : UserControl
     {
         /// <summary>
-        /// The code-behind only loads the XAML, which declares an empty grid.
+        /// The code-behind only loads the XAML: the list of steps, the current page shown through
+        /// the page templates, and the buttons, all bound to the WizardViewModel of WizardDialog.
         /// </summary>
         public WizardView()
         {
