@@ -104,7 +104,7 @@ namespace GlobalizedWizard.Tests
             Assert.True(local.IsValid());
             Assert.True(local.ValidacionesOK);
 
-            var permisos = new CrearPermisosViewModel(wizard.MisDatosSuscripcion);
+            var permisos = Pagina<CrearPermisosViewModel>(wizard);
             Assert.False(permisos.IsValid());
             permisos.ValidacionesUsuario = true;
             Assert.True(permisos.IsValid());

@@ -102,7 +102,7 @@ namespace GlobalizedWizard.ViewModel
         {
             if (this.CanMoveToNextPage)
             {
-                // With four pages, indexes 0 to 3: Next on 2 moves to 3, and Next on 3 raises
+                // With five pages, indexes 0 to 4: Next on 3 moves to 4, and Next on 4 raises
                 // RequestClose instead.
                 if (this.CurrentPageIndex < (this.Pages.Count - 1))
                     this.CurrentPage = this.Pages[this.CurrentPageIndex + 1];
@@ -177,6 +177,7 @@ namespace GlobalizedWizard.ViewModel
 												new ConfigConexionViewModel(this.MisDatosSuscripcion),
                         new CrearDBEFacturaViewModel(this.MisDatosSuscripcion),
 												new CrearPublicacionBDLocalViewModel(this.MisDatosSuscripcion),
+                        new CrearPermisosViewModel(this.MisDatosSuscripcion),
                         new CrearSuscripcionViewModel(this.MisDatosSuscripcion)
                        	};
 
