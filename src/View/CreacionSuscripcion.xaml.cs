@@ -57,21 +57,28 @@ namespace GlobalizedWizard.View
         }
         private void bTestExistsSuscrpcionInServer_Click(object sender, RoutedEventArgs e)
         {
-            bool existe = Model.ExisteSubscripcionEnServer();
-            // An existing subscription that this wizard did not just create triggers an overwrite
-            // warning. Answering No returns and leaves the icon, the flag and the Create button as
-            // they were.
-            if (!SubscripcionRecienCreada && existe)
+            try
             {
-                var rslt = MessageBox.Show("Ya existe la Subscripción en el Servidor con el mismo nombre de Equipo y base de datos. \r\nCrear esta suscripción eliminará TODOS los datos de la subscripción existente. Realmente desea continuar?", null, MessageBoxButton.YesNo);
-                if (rslt == MessageBoxResult.No)
+                bool existe = Model.ExisteSubscripcionEnServer();
+                // An existing subscription that this wizard did not just create triggers an overwrite
+                // warning. Answering No returns and leaves the icon, the flag and the Create button as
+                // they were.
+                if (!SubscripcionRecienCreada && existe)
                 {
-                    return;
+                    var rslt = MessageBox.Show("Ya existe la Subscripción en el Servidor con el mismo nombre de Equipo y base de datos. \r\nCrear esta suscripción eliminará TODOS los datos de la subscripción existente. Realmente desea continuar?", null, MessageBoxButton.YesNo);
+                    if (rslt == MessageBoxResult.No)
+                    {
+                        return;
+                    }
                 }
+                imgSuscripcionServerOK.Visibility = existe ? Visibility.Visible : Visibility.Collapsed;
+                Model.ValidacionesSuscripcionServer = existe;
+                bCreateSubscripcionInServer.Visibility = existe ? Visibility.Collapsed : Visibility.Visible;
             }
-            imgSuscripcionServerOK.Visibility = existe ? Visibility.Visible : Visibility.Collapsed;
-            Model.ValidacionesSuscripcionServer = existe;
-            bCreateSubscripcionInServer.Visibility = existe ? Visibility.Collapsed : Visibility.Visible;
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void bCreateSuscriptionLocal_Click(object sender, RoutedEventArgs e)
