@@ -135,12 +135,14 @@ namespace GlobalizedWizard.View
             Model.ValidacionesBaseDeDatos = false;
         }
         /// <summary>
-        /// The password box also raises this. It hides Create but leaves the password fields open,
-        /// so the user can keep typing.
+        /// The password box also raises this. It keeps Create and the password fields open, so the
+        /// user can type the new login's password and create it.
         /// </summary>
         private void BorrarEstadoUsuario(object sender, KeyEventArgs e)
         {
-            bCreateUser.Visibility = imgUsuarioOK.Visibility = Visibility.Collapsed;
+            imgUsuarioOK.Visibility = Visibility.Collapsed;
+            if (sender != txtContrasena)
+                bCreateUser.Visibility = Visibility.Collapsed;
             Model.ValidacionesUsusario = false;
         }
 
@@ -169,11 +171,11 @@ namespace GlobalizedWizard.View
         {
             try
             {
-                // This works on the server connection, not the local one, and passes the branch
-                // name exactly as typed.
+                // This renames the local branch server from its current name to the branch name
+                // exactly as typed.
                 Model.Facade.ChangeServerName(
-                    Model.DatosSuscripcion.ConexionServidor,
-                    Model.DatosSuscripcion.ConexionServidor.Servidor,
+                    Model.DatosSuscripcion.ConexionLocal,
+                    Model.Facade.GetServerName(Model.DatosSuscripcion.ConexionLocal),
                     Model.DatosSuscripcion.ServidorSucursal);
             }
             catch (Exception ex)
