@@ -39,7 +39,7 @@ namespace GlobalizedWizard.View
                 imgSuscripcionLocalOK.Visibility = Model.ExistsSubscriptionLocal() ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                 // The step flag follows the OK image, and the Create button shows only while the
                 // local subscription is missing.
-                Model.ValidacionesSuscripcionLocal = imgSuscripcionLocalOK.IsVisible == true;
+                Model.ValidacionesSuscripcionLocal = imgSuscripcionLocalOK.IsVisible;
                 bCreateSuscriptionLocal.Visibility = imgSuscripcionLocalOK.IsVisible ? Visibility.Collapsed : Visibility.Visible;
             }
             catch (Exception ex)
@@ -119,7 +119,7 @@ namespace GlobalizedWizard.View
             try
             {
                 imgFolderOK.Visibility = Model.ExistsLocalConfigurationFolderAndFiles() ? Visibility.Visible : Visibility.Collapsed;
-                Model.ValidacionesCarpeta = imgFolderOK.IsVisible == true;
+                Model.ValidacionesCarpeta = imgFolderOK.IsVisible;
                 bCreateFolder.Visibility = imgFolderOK.IsVisible ? Visibility.Collapsed : Visibility.Visible;
             }
             catch (Exception ex)

@@ -22,7 +22,7 @@ namespace GlobalizedWizard.View
             try
             {
                 imgUsServOK.Visibility = Model.Facade.ExistsUser(Model.DatosSuscripcion.ConexionServidor, Model.DatosSuscripcion.UsuarioServidor) ? Visibility.Visible : Visibility.Collapsed;
-                Model.ValidacionesUsuario = imgUsServOK.IsVisible == true;
+                Model.ValidacionesUsuario = imgUsServOK.IsVisible;
                 bCreateUser.Visibility = imgUsServOK.IsVisible ? Visibility.Collapsed : Visibility.Visible;
             }
             catch (Exception ex)

@@ -25,7 +25,7 @@ namespace GlobalizedWizard.View
         /// </summary>
         public CrearPublicacionBDLocalViewModel Model
         {
-            get { return ((CrearPublicacionBDLocalViewModel)(DataContext)); }
+            get { return (CrearPublicacionBDLocalViewModel)DataContext; }
         }
 
         private void bTestExistsDB_Click(object sender, RoutedEventArgs e)
