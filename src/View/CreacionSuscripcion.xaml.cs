@@ -65,8 +65,7 @@ namespace GlobalizedWizard.View
                 // they were.
                 if (!SubscripcionRecienCreada && existe)
                 {
-                    var rslt = MessageBox.Show("Ya existe la Subscripción en el Servidor con el mismo nombre de Equipo y base de datos. \r\nCrear esta suscripción eliminará TODOS los datos de la subscripción existente. Realmente desea continuar?", null, MessageBoxButton.YesNo);
-                    if (rslt == MessageBoxResult.No)
+                    if (MessageBox.Show("Ya existe la Subscripción en el Servidor con el mismo nombre de Equipo y base de datos. \r\nCrear esta suscripción eliminará TODOS los datos de la subscripción existente. Realmente desea continuar?", null, MessageBoxButton.YesNo) == MessageBoxResult.No)
                     {
                         return;
                     }

@@ -78,8 +78,7 @@ namespace GlobalizedWizard.View
                 if (string.IsNullOrWhiteSpace(Model.DatosSuscripcion.Usuario))
                     return;
 
-                var existeUsuario = Model.ExisteUsuario();
-                imgUsuarioOK.Visibility = existeUsuario ? Visibility.Visible : Visibility.Collapsed;
+                imgUsuarioOK.Visibility = Model.ExisteUsuario() ? Visibility.Visible : Visibility.Collapsed;
                 Model.ValidacionesUsusario = imgUsuarioOK.IsVisible;
 
                 bCreateUser.Visibility = imgUsuarioOK.IsVisible
@@ -115,8 +114,7 @@ namespace GlobalizedWizard.View
         {
             try
             {
-                var existePublicacion = Model.ExistePublicacion();
-                imgPubOK.Visibility = existePublicacion ? Visibility.Visible : Visibility.Collapsed;
+                imgPubOK.Visibility = Model.ExistePublicacion() ? Visibility.Visible : Visibility.Collapsed;
                 Model.ValidacionesPublicacion = imgPubOK.IsVisible;
             }
             catch (Exception ex)
@@ -196,26 +194,21 @@ namespace GlobalizedWizard.View
             {
                 // BackupDataBase handles its own errors and cancel. The deletion prompts follow
                 // even when no backup was made.
-                MessageBoxResult res = MessageBox.Show("¿Desea respaldar la base de datos antes de continuar con la eliminación?", null, MessageBoxButton.YesNo);
-                if(res == MessageBoxResult.Yes)
+                if (MessageBox.Show("¿Desea respaldar la base de datos antes de continuar con la eliminación?", null, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     BackupDataBase();
                 }
-                MessageBoxResult respuesta = MessageBox.Show("Realmente desea elmiminar la base de datos", null, MessageBoxButton.YesNo);
-                if (respuesta == MessageBoxResult.Yes)
+                if (MessageBox.Show("Realmente desea elmiminar la base de datos", null, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     // Two separate confirmations are required before anything is dropped.
-                    MessageBoxResult respuesta2 = MessageBox.Show("Si confirma esta acción, se perderán todos los datos, ¿desea continuar?", null, MessageBoxButton.YesNo);
-                    if (respuesta2 == MessageBoxResult.Yes)
+                    if (MessageBox.Show("Si confirma esta acción, se perderán todos los datos, ¿desea continuar?", null, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         Model.Facade.DeleteDataBase(Model.DatosSuscripcion.ConexionLocal, Model.DatosSuscripcion.ConexionLocal.BaseDeDatos);
                         // Re-checking hides Delete and Backup and offers Create again once the
                         // database is gone.
                         bTestExistsDB_Click(sender, e);
                     }
-                    else return;
                 }
-                else return;
             }
             catch (Exception ex)
             {
@@ -246,9 +239,8 @@ namespace GlobalizedWizard.View
                 sfd.InitialDirectory = @"C:\";
                 sfd.Filter = "Respaldos  (*.bak)|*.bak";
                 sfd.RestoreDirectory = true;
-                bool? result = sfd.ShowDialog();
                 // ShowDialog returns false or null on cancel, and only true goes on to back up.
-                if (result == true)
+                if (sfd.ShowDialog() == true)
                 {
                     Model.Facade.BackupDataBase(Model.DatosSuscripcion.ConexionLocal, Model.DatosSuscripcion.ConexionLocal.BaseDeDatos, sfd.FileName);
                     MessageBox.Show(String.Format("Respaldo guardado en {0}", sfd.FileName)); 
