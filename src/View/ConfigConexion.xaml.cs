@@ -94,7 +94,6 @@ namespace GlobalizedWizard.View
             lblLocalUserName.Visibility =
             txtLocalUserName.Visibility =
             lblLocalUserPassword.Visibility =
-            txtLocalUserPassword.Visibility =
             txtLocalUserPassword.Visibility = CheckBoxLocal.IsChecked == false ? Visibility.Visible : Visibility.Collapsed;
         }
 
@@ -113,7 +112,6 @@ namespace GlobalizedWizard.View
             LblSecurityUserName.Visibility =
             txtSecurityUserName.Visibility =
             LblSecurityPassword.Visibility =
-            txtSecurityPassword.Visibility =
             txtSecurityPassword.Visibility = CheckBoxServer.IsChecked == false ? Visibility.Visible : Visibility.Collapsed;
                         
             Model.ErrorServer = "";
