@@ -23,8 +23,7 @@ namespace GlobalizedWizard.ViewModel
         /// </summary>
         internal override bool IsValid()
         {
-            if (ValidacionesUsuario) return true;
-            else return false;
+            return ValidacionesUsuario;
         }
 
         public bool ValidacionesUsuario
