@@ -36,7 +36,7 @@ namespace GlobalizedWizard.ViewModel
             get
             {
                 if (_cancelCommand == null)
-                    _cancelCommand = new RelayCommand(() => this.CancelOrder());
+                    _cancelCommand = new RelayCommand(() => this.CancelWizard());
 
                 return _cancelCommand;
             }
@@ -45,7 +45,7 @@ namespace GlobalizedWizard.ViewModel
         /// <summary>
         /// Raises the RequestClose event.
         /// </summary>
-        void CancelOrder()
+        void CancelWizard()
         {
             // Cancel closes the same way as finishing. Both raise RequestClose with
             // EventArgs.Empty, so the owner cannot tell them apart from the event.
