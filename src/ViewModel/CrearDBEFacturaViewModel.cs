@@ -3,7 +3,7 @@ using CoffeeLibrary;
 namespace GlobalizedWizard.ViewModel
 {
     /// <summary>
-    /// Paso del Wizard, donde se crea la Base de Datos de EFactura y los datos de la empresa.
+    /// Paso 2 del Wizard, donde se crea la Base de Datos de EFactura y los datos de la empresa.
     /// </summary>
     public class CrearDBEFacturaViewModel : WizardPageViewModelBase
     {

@@ -3,7 +3,7 @@ using CoffeeLibrary;
 namespace GlobalizedWizard.ViewModel
 {
     /// <summary>
-    /// Paso 3 del Wizard, donde se crean los permisos en el Servidor.
+    /// Paso 4 del Wizard, donde se crean los permisos en el Servidor.
     /// </summary>
     public class CrearPermisosViewModel : WizardPageViewModelBase
     {

@@ -4,7 +4,7 @@ using CoffeeLibrary;
 namespace GlobalizedWizard.ViewModel
 {
     /// <summary>
-    /// Paso 2 del Wizard, donde se crea la Base de Datos Local, el Usuario y la Publicacion en Server.
+    /// Paso 3 del Wizard, donde se crea la Base de Datos Local, el Usuario y la Publicacion en Server.
     /// </summary>
     public class CrearPublicacionBDLocalViewModel : WizardPageViewModelBase
     {

@@ -4,7 +4,7 @@ using CoffeeLibrary;
 namespace GlobalizedWizard.ViewModel
 {
     /// <summary>
-    /// Paso 4 del Wizard, donde se crea la subscripción Pull en Local, la suscripcion en el Server y la configuración de directorios.
+    /// Paso 5 del Wizard, donde se crea la subscripción Pull en Local, la suscripcion en el Server y la configuración de directorios.
     /// </summary>
     public class CrearSuscripcionViewModel : WizardPageViewModelBase
     {
